@@ -844,34 +844,36 @@ namespace DemoProg.code {
                     // Each timestamp is the stored time minus the epoch offset in milliseconds and
                     // minus the delay. The previous-time values also subtract the query delay,
                     // which widens the window backwards.
-                    timestamp = dbProperty.getCurrTime() - (dbProperty.getCavEpocDiff() * 1000) - dbProperty.getDelayInterval();
+                    timestamp = dbProperty.getCurrTime() - (dbProperty.getQualatraEpocDiff() * 1000) - dbProperty.getDelayInterval();
                     // Dictionary.Add throws if the key is already present. paramList is a field
                     // and is not cleared anywhere in this method, so a second call for the same
                     // parameter lands in the catch block and the query is returned only partly
                     // rewritten.
                     paramList.Add("@" + DBConstants.CURR_TIMESTAMP_PARAMETER, timestamp);
                     query = query.Replace(DBConstants.CURR_TIMESTAMP_PARAMETER, "@" + DBConstants.CURR_TIMESTAMP_PARAMETER);
-                    DordatorLogger.Log(className, methodName, monType, statsName,"Setting current timestamp parameter at index = " + index + ", Start TimeStamp for query = " + timestamp + ", Epoch time = " + (dbProperty.getCavEpocDiff() * 1000) + ", Current Time = " + dbProperty.getCurrTime() + ", Delay interval = " + dbProperty.getDelayInterval());
+                    DordatorLogger.Log(className, methodName, monType, statsName,"Setting current timestamp parameter at index = " + index + ", Start TimeStamp for query = " + timestamp + ", Epoch time = " + (dbProperty.getQualatraEpocDiff() * 1000) + ", Current Time = " + dbProperty.getCurrTime() + ", Delay interval = " + dbProperty.getDelayInterval());
                 }
                 if (query.IndexOf(DBConstants.PREV_TIMESTAMP_PARAMETER) > -1) {
-                    timestamp = dbProperty.getPrevTime() - (dbProperty.getCavEpocDiff() * 1000) - dbProperty.getDelayInterval() - dbProperty.getQueryDelayInMS();
+                    timestamp = dbProperty.getPrevTime() - (dbProperty.getQualatraEpocDiff() * 1000) - dbProperty.getDelayInterval() - dbProperty.getQueryDelayInMS();
                     paramList.Add("@" + DBConstants.PREV_TIMESTAMP_PARAMETER, timestamp);
                     query = query.Replace(DBConstants.PREV_TIMESTAMP_PARAMETER, "@" + DBConstants.PREV_TIMESTAMP_PARAMETER);
-                    DordatorLogger.Log(className, methodName, monType, statsName,"Setting prev timestamp parameter at index = " + index + ", End Timestamp = " + timestamp + ", Epoch time = " + (dbProperty.getCavEpocDiff() * 1000) + ", Previous Time = " + dbProperty.getPrevTime() + ", Delay interval = " + dbProperty.getDelayInterval());
+                    DordatorLogger.Log(className, methodName, monType, statsName,"Setting prev timestamp parameter at index = " + index + ", End Timestamp = " + timestamp + ", Epoch time = " + (dbProperty.getQualatraEpocDiff() * 1000) + ", Previous Time = " + dbProperty.getPrevTime() + ", Delay interval = " + dbProperty.getDelayInterval());
                 }
-                if (query.IndexOf(DBConstants.CURR_TIME_PARAMETER) > -1) { // For parameterized time
-                    timestamp = dbProperty.getCurrTime() - (dbProperty.getCavEpocDiff() * 1000) - dbProperty.getDelayInterval();
+                // The word boundary keeps $CURR_TIME and $PREV_TIME from matching inside the
+                // timestamp placeholders filled in above.
+                if (Regex.IsMatch(query, Regex.Escape(DBConstants.CURR_TIME_PARAMETER) + @"\b")) { // For parameterized time
+                    timestamp = dbProperty.getCurrTime() - (dbProperty.getQualatraEpocDiff() * 1000) - dbProperty.getDelayInterval();
                     TimeSpan ts = new TimeSpan(timestamp);
                     paramList.Add("@" + DBConstants.CURR_TIME_PARAMETER, timestamp);
-                    query = query.Replace(DBConstants.CURR_TIME_PARAMETER, "@" + DBConstants.CURR_TIME_PARAMETER);
-                    DordatorLogger.Log(className, methodName, monType, statsName,"Setting current time parameter at index = " + index + ", Start Time  for query = " + timestamp + ", Epoch time = " + (dbProperty.getCavEpocDiff() * 1000) + ", Current Time = " + dbProperty.getCurrTime() + ", TimeStamp = " + ts + ", Delay interval = " + dbProperty.getDelayInterval());
+                    query = Regex.Replace(query, Regex.Escape(DBConstants.CURR_TIME_PARAMETER) + @"\b", m => "@" + m.Value);
+                    DordatorLogger.Log(className, methodName, monType, statsName,"Setting current time parameter at index = " + index + ", Start Time  for query = " + timestamp + ", Epoch time = " + (dbProperty.getQualatraEpocDiff() * 1000) + ", Current Time = " + dbProperty.getCurrTime() + ", TimeStamp = " + ts + ", Delay interval = " + dbProperty.getDelayInterval());
                 }
-                if (query.IndexOf(DBConstants.PREV_TIME_PARAMETER) > -1) {
-                    timestamp = dbProperty.getPrevTime() - (dbProperty.getCavEpocDiff() * 1000) - dbProperty.getDelayInterval() - dbProperty.getQueryDelayInMS();
+                if (Regex.IsMatch(query, Regex.Escape(DBConstants.PREV_TIME_PARAMETER) + @"\b")) {
+                    timestamp = dbProperty.getPrevTime() - (dbProperty.getQualatraEpocDiff() * 1000) - dbProperty.getDelayInterval() - dbProperty.getQueryDelayInMS();
                     TimeSpan ts = new TimeSpan(timestamp);
                     paramList.Add("@" + DBConstants.PREV_TIME_PARAMETER, timestamp);
-                    query = query.Replace(DBConstants.PREV_TIME_PARAMETER, "@" + DBConstants.PREV_TIME_PARAMETER);
-                    DordatorLogger.Log(className, methodName, monType, statsName,"Setting prev time parameter at index = " + index + ", Prev Time  for query = " + timestamp + ", Epoch time = " + (dbProperty.getCavEpocDiff() * 1000) + ", Prev Time = " + dbProperty.getPrevTime() + ", TimeStamp = " + ts + ", Delay interval = " + dbProperty.getDelayInterval());
+                    query = Regex.Replace(query, Regex.Escape(DBConstants.PREV_TIME_PARAMETER) + @"\b", m => "@" + m.Value);
+                    DordatorLogger.Log(className, methodName, monType, statsName,"Setting prev time parameter at index = " + index + ", Prev Time  for query = " + timestamp + ", Epoch time = " + (dbProperty.getQualatraEpocDiff() * 1000) + ", Prev Time = " + dbProperty.getPrevTime() + ", TimeStamp = " + ts + ", Delay interval = " + dbProperty.getDelayInterval());
                 }
             }catch (Exception ex) {
                 DordatorLogger.ErrorLog(className, methodName, monType, statsName,"Exception while parameterized the query." + ex.ToString());

@@ -627,7 +627,7 @@ public class DBConstants
         public static readonly String POSTGRESQL = "POSTGRESQL";
         public static readonly String SERVERNAME_LIST = "SERVERNAME_LIST";
 
-        public static readonly String CAVWMON_CONNECTION_URL = "CAVWMON_CONNECTION_URL";
+        public static readonly String CYRERA_CONNECTION_URL = "CYRERA_CONNECTION_URL";
 
         public static readonly String SERVERNAME = "servername";
         public static readonly String EXECUTION_STATS = "execution_stats";
