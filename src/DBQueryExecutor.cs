@@ -49,6 +49,8 @@ namespace DemoProg.code {
         private ConcurrentDictionary<string, long> seqnIDMap = new ConcurrentDictionary<string, long>();
         protected Dictionary<string, object> paramList = new Dictionary<string, object>();
         protected ConcurrentDictionary<string, Exception> dbWiseErrMsg = new ConcurrentDictionary<string, Exception>();
+        // The async mode adds rows from one thread per database.
+        private readonly object fetchedDataLock = new object();
         static string passwordSecretKey = "<PASSWORD_SECRET_KEY>";
 
         public abstract bool setAndExecuteQuery();
@@ -1037,12 +1039,12 @@ namespace DemoProg.code {
             // space, rows are keyed by vector, so a later row with the same vector replaces the
             // earlier one and keeps the same sequence id.
             if (!dbConfig.getDataSeperator().Equals(" ")) {
-                currVecList.Add(dataModel);
+                lock (fetchedDataLock) currVecList.Add(dataModel);
             } else {
                 try {
                     string vector = genVector(dataModel);
                     if (vector != null && vector.Length > 0) {
-                        currVecMap[vector] = dataModel;
+                        lock (fetchedDataLock) currVecMap[vector] = dataModel;
                         updateSeqIDMap(vector);
                     }
                 } catch (Exception e) {

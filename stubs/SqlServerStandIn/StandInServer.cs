@@ -82,11 +82,6 @@ namespace SqlServerStandIn
                 }
             }) { IsBackground = true }.Start();
         }
-
-        public void Stop()
-        {
-            listener.Stop();
-        }
     }
 
     /// <summary>

@@ -56,12 +56,21 @@ namespace DemoProg.Tests
         }
 
         /// <summary>
-        /// A configuration with one query whose version entries and metrics are given as JSON.
+        /// A configuration with the given top-level keys and one query whose version entries and
+        /// metrics are given as JSON.
         /// </summary>
-        public static string Config(string separator, string versions, params string[] metrics)
+        public static string Config(string topLevel, string versions, params string[] metrics)
         {
-            return "{ \"DataSeperator\": \"" + separator + "\", \"Queries\": [ { \"Query\": { \"Version\": [ " + versions
+            return "{ " + topLevel + ", \"Queries\": [ { \"Query\": { \"Version\": [ " + versions
                 + " ] }, \"Metrics\": [ " + string.Join(", ", metrics) + " ] } ] }";
+        }
+
+        /// <summary>
+        /// A metric that prints column id at position id.
+        /// </summary>
+        public static string Column(int id)
+        {
+            return "{ \"ColumnID\": " + id + ", \"DestinationID\": " + id + ", \"Description\": \"column " + id + "\" }";
         }
 
         /// <summary>
