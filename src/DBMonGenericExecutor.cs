@@ -29,7 +29,7 @@ namespace DemoProg.code
                 {
                     // The separator decides which container holds the results: a list for any
                     // separator other than a blank, a keyed map for a blank. Each is created only
-                    // once and then reused on later runs.
+                    // once and then reused on later runs; printData empties it after each sample.
                     currVecList = currVecList ?? new List<DBDataModel>();
                 }
                 else
@@ -206,7 +206,7 @@ namespace DemoProg.code
                 cnt++;
             }
 
-            msg = null;
+            DordatorLogger.ErrorLog(className, "DbWiseEventCapture", monType, statsName, "Error in fetching data for databases - " + msg);
         }
         /// <summary>
         /// Builds one DBDataModel per result row. Returns false and logs when the reader has no

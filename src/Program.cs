@@ -134,7 +134,8 @@ public class Program
                 {
                         // With the default space separator, output comes from the keyed map and
                         // each line is written as "key|result". Any other separator writes the
-                        // list entries in list order without a key.
+                        // list entries in list order without a key. Both are emptied once written, so
+                        // each sample prints only its own rows.
                         if (dbConfig.getDataSeperator().Equals(" "))
                         {
                                 foreach (string key in dbExecutor.getCurrentVecMap().Keys)
@@ -142,6 +143,7 @@ public class Program
                                         if (key != null)
                                                 sendData(key + "|" + dbExecutor.getCurrentVecMap()[key].printResult() + "\n");
                                 }
+                                dbExecutor.getCurrentVecMap().Clear();
                         }
                         else
                         {
@@ -151,6 +153,7 @@ public class Program
                                         // newline.
                                         sendData(data?.printResult() + "\n");
                                 }
+                                dbExecutor.currVecList.Clear();
                         }
                 }
 
