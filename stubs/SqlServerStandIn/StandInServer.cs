@@ -485,24 +485,23 @@ namespace SqlServerStandIn
         /// </summary>
         private void Send(Session session, byte[] body)
         {
-            int room = packetSize - 8;
-            for (int pos = 0, id = 1; pos < body.Length || pos == 0; pos += room, id++)
+            int pos = 0, id = 1;
+            do
             {
-                int length = Math.Min(room, body.Length - pos);
+                int length = Math.Min(packetSize - 8, body.Length - pos);
                 byte[] packet = new byte[length + 8];
                 packet[0] = TDS_REPLY;
-                packet[1] = (byte)(pos + length >= body.Length ? 0x01 : 0x00);
+                packet[1] = (byte)(pos + length == body.Length ? 0x01 : 0x00);
                 packet[2] = (byte)(packet.Length >> 8);
                 packet[3] = (byte)packet.Length;
-                packet[6] = (byte)id;
+                packet[6] = (byte)id++;
                 Array.Copy(body, pos, packet, 8, length);
+                pos += length;
                 if (session.Mars)
                     session.Pending.Enqueue(packet);
                 else
                     stream.Write(packet);
-                if (length == 0)
-                    break;
-            }
+            } while (pos < body.Length);
             Flush(session);
         }
 

@@ -18,19 +18,18 @@ namespace DemoProg.Tests
     {
         private const string EveryTime = "\"ExecuteEveryTime\": true";
 
-        private static readonly string Example = File.ReadAllText(Path.Combine(Harness.Root, "stubs", "monitor.json"));
+        private static readonly string ExampleFile = Path.Combine(Harness.Root, "stubs", "monitor.json");
 
         [Fact]
         public void ProgramSamplesEveryIntervalAndRetriesAfterAFailedLogin()
         {
             string good = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sample-" + Guid.NewGuid().ToString("N"))).FullName;
             string bad = Directory.CreateDirectory(good + "-bad").FullName;
-            string config = Path.Combine(Harness.Root, "stubs", "monitor.json");
-            using (Process sampling = Start(good, Harness.Args(config, interval: "500")))
-            using (Process refused = Start(bad, Harness.Args(config, password: "wrong", interval: "500")))
+            Func<int> loginErrors = () => Harness.Lines(Path.Combine(bad, "errorlog.txt"), 0).Count(line => line.Contains("Login failed for user 'monitor'."));
+            using (Process sampling = Start(good, Harness.Args(ExampleFile, interval: "500")))
+            using (Process refused = Start(bad, Harness.Args(ExampleFile, password: "wrong", interval: "500")))
             {
-                Func<bool> done = () => Harness.Lines(Path.Combine(good, "datalog.txt"), 0).Count >= 6
-                    && Harness.Lines(Path.Combine(bad, "errorlog.txt"), 0).Count(line => line.Contains("Login failed for user 'monitor'.")) >= 2;
+                Func<bool> done = () => Harness.Lines(Path.Combine(good, "datalog.txt"), 0).Count >= 6 && loginErrors() >= 2;
                 for (int wait = 0; wait < 600 && !done(); wait++)
                     Thread.Sleep(100);
                 sampling.Kill(true);
@@ -38,7 +37,7 @@ namespace DemoProg.Tests
             }
             List<string> samples = Harness.Lines(Path.Combine(good, "datalog.txt"), 0);
             Assert.True(samples.Count(line => line == "standin_sql01>master|standin_sql01 master 8192 2097152 3 1 500 ") >= 2, string.Join("\n", samples));
-            Assert.True(Harness.Lines(Path.Combine(bad, "errorlog.txt"), 0).Count(line => line.Contains("Login failed for user 'monitor'.")) >= 2);
+            Assert.True(loginErrors() >= 2);
             Assert.Empty(Harness.Lines(Path.Combine(bad, "datalog.txt"), 0));
         }
 
@@ -83,7 +82,7 @@ namespace DemoProg.Tests
                 "standin_sql01>inventory|standin_sql01 inventory 131072 16777216 0 -1 1000 ",
                 "standin_sql01>master|standin_sql01 master 8192 2097152 3 1 1000 ",
                 "standin_sql01>sales|standin_sql01 sales 524288 67108864 12 1 1000 ",
-            }, Harness.Sample(Example));
+            }, Harness.Sample(File.ReadAllText(ExampleFile)));
         }
 
         [Fact]
