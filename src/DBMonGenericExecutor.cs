@@ -101,7 +101,8 @@ namespace DemoProg.code
                 }
 
                 // Checked only after every database has run. If all of them failed,
-                // DbWiseEventCapture rethrows; otherwise the map is cleared for the next run.
+                // DbWiseEventCapture empties the map and rethrows; otherwise it is cleared here,
+                // so each run reports only its own failures.
                 if (dbWiseErrMsg.Count > 0)
                 {
                     DbWiseEventCapture(dbWiseErrMsg);
@@ -157,9 +158,8 @@ namespace DemoProg.code
 
                 bool isparamList = (paramList != null && paramList.Count > 0);
 
-                // sqlCommand is passed by value and stays null in this method, so the finally
-                // block closes the local null rather than any command created inside executeQuery.
-                reader = executeQuery(query, isparamList, databasename, reader, sqlCommand);
+                // executeQuery hands back the command it creates, so the finally block disposes it.
+                reader = executeQuery(query, isparamList, databasename, reader, ref sqlCommand);
                 if (reader != null)
                 {
                     // Cleared as soon as any reader comes back, even if it then holds no rows.
@@ -189,10 +189,13 @@ namespace DemoProg.code
         {
             StringBuilder msg = new StringBuilder();
             // When every configured database failed, the first stored exception is rethrown; the
-            // order of a ConcurrentDictionary is not defined, so which one is not fixed.
+            // order of a ConcurrentDictionary is not defined, so which one is not fixed. The map
+            // is emptied first, so the next run does not count these failures again.
             if (dbErrMap.Count == dbProperty.getDatabaseList().Count)
             {
-                throw dbErrMap.Values.First();
+                Exception first = dbErrMap.Values.First();
+                dbErrMap.Clear();
+                throw first;
             }
 
             int cnt = 0;
@@ -271,7 +274,7 @@ namespace DemoProg.code
                         String metricName = reader.GetValue(0)?.ToString().Trim();
                         // A null value becomes the text "NaN". A later row with the same trimmed
                         // name overwrites an earlier one.
-                        String metricValue = reader.GetValue(1)?.ToString() ?? "NaN";
+                        String metricValue = reader.IsDBNull(1) ? "NaN" : reader.GetValue(1).ToString();
                         dbColumnMetricMap[metricName] = metricValue;
                     }
                 }

@@ -775,26 +775,26 @@ namespace DemoProg.code
             // by that label.
             string methodName = "setDatabaseURL";
 
-            // This method rewrites the databaseUrl field in place. Once a placeholder has been
-            // replaced, later calls find nothing to replace, so changing host or port afterwards
-            // does not alter the URL. Call setDatabaseUrl again with the template to rebuild it.
+            // The URL is built anew from the databaseUrl template on every call, which keeps its
+            // placeholders, so a changed host, port or token is applied the next time.
+            String url = databaseUrl;
             try
             {
                 //Generic
-                databaseUrl = databaseUrl.Replace("${Server}", host);
+                url = url.Replace("${Server}", host);
                 // String.Replace substitutes every occurrence of the placeholder.
-                databaseUrl = databaseUrl.Replace("${Port}", port);
+                url = url.Replace("${Port}", port);
 
                 // The fixed placeholders are replaced before the token and the extra parameters.
                 // Text they insert can still be matched by a later key from otherParamsMap.
-                databaseUrl = databaseUrl.Replace("${dbName}", database);
+                url = url.Replace("${dbName}", database);
 
                 //Oracle Specific
-                databaseUrl = databaseUrl.Replace("${Sid}", sid);
+                url = url.Replace("${Sid}", sid);
 
                 //Replace Token
                 if (SAToken != null)
-                    databaseUrl = databaseUrl.Replace("$TOKEN", SAToken);
+                    url = url.Replace("$TOKEN", SAToken);
 
                 // Entries are applied in dictionary enumeration order. If one key is contained in
                 // another, the order decides which one matches.
@@ -808,15 +808,13 @@ namespace DemoProg.code
                         otherParamsMap.TryGetValue(key, out value);
                         // An empty key throws ArgumentException. It is caught below, and the URL
                         // is left partly substituted.
-                        databaseUrl = databaseUrl.Replace(key, value);
+                        url = url.Replace(key, value);
                     }
                 }
 
                 DordatorLogger.Log(this.className, methodName, this.monType, this.statsType, "Parsed!!!!");
 
-                // The same string is also kept in databaseUrl, so getDatabaseUrl returns the built
-                // form afterwards.
-                return databaseUrl;
+                return url;
             }
             catch (Exception ex)
             {
@@ -826,7 +824,7 @@ namespace DemoProg.code
             }
             // After an exception, this returns whatever substitutions had completed, with no error
             // signalled to the caller.
-            return databaseUrl;
+            return url;
         }
 
         public String getSAToken()
@@ -912,12 +910,12 @@ namespace DemoProg.code
         public override string ToString()
         {
             // Array fields are printed as their length, not their contents. An unset array prints
-            // as empty. String fields, including passwords and the token, are printed in full. The
-            // dictionary prints as its type name.
+            // as empty. String fields are printed in full, but the passwords and the token are
+            // masked. The dictionary prints as its type name.
             return "DBMonProperty [className=" + className + ", databaseUrl=" + databaseUrl + ", host=" + host + ", hostArr="
                     + (hostArr == null ? "" : hostArr.Length.ToString()) + ", sid=" + sid + ", sidArr=" + (sidArr == null ? "" : sidArr.Length.ToString())
                     + ", port=" + port + ", portArr=" + (portArr == null ? "" : portArr.Length.ToString()) + ", userName=" + userName
-                    + ", userNameArr=" + (userNameArr == null ? "" : userNameArr.Length.ToString()) + ", password=" + password + ", passwordArr="
+                    + ", userNameArr=" + (userNameArr == null ? "" : userNameArr.Length.ToString()) + ", password=****, passwordArr="
                     + (passwordArr == null ? "" : passwordArr.Length.ToString()) + ", statsType=" + statsType + ", monType=" + monType
                     + ", database=" + database + ", isPasswordEncrypted=" + isPasswordEncrypted + ", realTimeGraphList=" + (realTimeGraphList == null ? "" : realTimeGraphList.Length.ToString()) + ", connectionType=" + connectionType
                     + ", connectionTypeArr=" + (connectionTypeArr == null ? "" : connectionTypeArr.Length.ToString()) + ", KBToBytes=" + KBToBytes + ", dataSize=" + dataSize + ", serverName=" + serverName
@@ -926,9 +924,9 @@ namespace DemoProg.code
                     + ", prevMapDataInc=" + prevMapDataInc + ", execMaxStatTime=" + execMaxStatTime + ", maxStatmts=" + maxStatmts + ", tier=" + tier + ", server=" + server
                     + ", tierServer=" + tierServer + ", monitorConfigRequest=" + monitorConfigRequest + ", extendedVer=" + extendedVer
                     + ", disableDeleteVector=" + disableDeleteVector + ", isDbConnEverySample=" + isDbConnEverySample + ", timeZone=" + timeZone + ", sslType=" + sslType
-                    + ", trustStore=" + trustStore + ", trustStorePassword=" + trustStorePassword + ", keystore=" + keystore + ", keystorePassword=" + keystorePassword
+                    + ", trustStore=" + trustStore + ", trustStorePassword=****, keystore=" + keystore + ", keystorePassword=****"
                     + ", delayInterval=" + delayInterval + ", SAJsonFilePath=" + SAJsonFilePath + ", SATokenFilePath=" + SATokenFilePath
-                    + ", SAToken=" + SAToken + ", otherParamsMap=" + otherParamsMap + ", qualatraEpocDiff=" + qualatraEpocDiff + ", currTime=" + currTime + ", prevTime=" + prevTime
+                    + ", SAToken=****, otherParamsMap=" + otherParamsMap + ", qualatraEpocDiff=" + qualatraEpocDiff + ", currTime=" + currTime + ", prevTime=" + prevTime
                     + ", testRunParamValue=" + testRunParamValue + ", queryDelayInMS=" + queryDelayInMS + ", limit=" + limit + ", databaseFlag=" + databaseFlag
                     + ", isQueryPlanEnable=" + isQueryPlanEnable + ", connectTimeout=" + connectTimeout + ", readTimeout=" + readTimeout + ", threshold=" + threshold + ", runAsAsync=" + runAsAsync + "]";
         }

@@ -151,7 +151,7 @@ namespace DemoProg.code {
                 }
 
                 bool isRecordFound = false;
-                reader = executeQuery(query, false, null, reader, command);
+                reader = executeQuery(query, false, null, reader, ref command);
                 if (reader != null) {
                     while (reader.Read()) {
                         isRecordFound = true;
@@ -244,7 +244,7 @@ namespace DemoProg.code {
         /// <param name="query">Query to be executed</param>
         /// <param name="setRunTimeVal">Flag to set the run time variable</param>
         /// <returns> IDataReader </returns>
-        protected IDataReader executeQuery(string query, bool setRunTimeVal, string databaseName, IDataReader reader, IDbCommand command) {
+        protected IDataReader executeQuery(string query, bool setRunTimeVal, string databaseName, IDataReader reader, ref IDbCommand command) {
             string methodName = "executeQuery";
 
             DordatorLogger.Log(className, methodName, monType, statsName,"Method Called. StatsType - " + dbProperty.getStatsType());
@@ -288,8 +288,9 @@ namespace DemoProg.code {
                 return reader;
             } catch (Exception ex) {
                 DordatorLogger.ErrorLog(className, methodName, monType, statsName,"Error in executing Query - " + ex.Message + ", in time = " + (DordatorUtils.getCurrentMilliSeconds() - startTime));
-                // The reader and command are passed by value, so closing them here does not affect
-                // the caller's copies. The caller must close the returned reader.
+                // The reader is passed by value, so closing it here does not affect the caller's
+                // copy. The caller must close the returned reader and dispose the command it gets
+                // back; a second Dispose does nothing.
                 closeReader(reader);
                 closeSqlCommand(command);
                 throw;
@@ -325,12 +326,12 @@ namespace DemoProg.code {
                         if (executeOnce) {
                             bool queryStatus = executeQueryOnce(query, metricInfoArrList, verionWiseQueryInfo.isDatabaseQuery());
                             verionWiseQueryInfo.setExecuteOnce(false);
-                            query = null;
                             if (!queryStatus) {
                                 DordatorLogger.ErrorLog(className, methodName, monType, statsName,"Unable to get data for query - " + query);
                                 return null;
                             }
-                        } else if (queryExecuteIndex != -1 && verionWiseQueryInfo.getExecuteEveryTime()) {
+                            query = null;
+                        } else if (queryExecuteIndex == j && verionWiseQueryInfo.getExecuteEveryTime()) {
                             break;
                         } else if (verionWiseQueryInfo.getExecuteEveryTime()) {
                             // A version of 0 means no version was found, and the first entry is
@@ -387,12 +388,12 @@ namespace DemoProg.code {
                                  long interval = dbProperty.getInterval();
                                 if (dbProperty.getDelayInterval() > 0) {
                                     if (dbConfig.isCumulative()) {
-                                        interval = interval - dbProperty.getDelayInterval() - (dbProperty.getQueryDelayInMS());
+                                        interval = interval - (dbProperty.getDelayInterval() * 1000) - (dbProperty.getQueryDelayInMS());
                                     } else {
-                                        // Here the interval is in milliseconds, so the
-                                        // non-cumulative delay, which is in seconds, is multiplied
-                                        // by 1000, as in 60000 - 5*1000 = 55000. The cumulative
-                                        // branch subtracts the delay without scaling it.
+                                        // Here the interval is in milliseconds, so the delay,
+                                        // which is in seconds, is multiplied by 1000, as in
+                                        // 60000 - 5*1000 = 55000; the cumulative branch does the
+                                        // same before it takes off the query delay.
                                         interval = interval - (dbProperty.getDelayInterval() * 1000);
                                     }
                                 }
@@ -619,11 +620,10 @@ namespace DemoProg.code {
                 if (!dbProperty.getUserName().Equals("") && !dbProperty.getPassword().Equals(""))
                 {
                     String password = dbProperty.getIsPasswordEncrypted() ? DordatorUtils.decrypt(dbProperty.getPassword()) : dbProperty.getPassword();
-                    urlString.Replace("${Username}", dbProperty.getUserName()).Replace("${Password}", password);
+                    urlString = urlString.Replace("; Password =" + dbProperty.getPassword() + ";", "; Password =" + password + ";");
                 }
-                // Only the plain "; Password =value;" form is masked in the log, and the
-                // replacement matches the text exactly as it appears in the URL.
-                DordatorLogger.Log(className, methodName, monType, statsName,"Connection URL - " + urlString.Replace("; Password =" + dbProperty.getPassword() + ";", "; Password =****;"));
+                // The "; Password =value;" part is masked in the log, whatever the value.
+                DordatorLogger.Log(className, methodName, monType, statsName,"Connection URL - " + Regex.Replace(urlString, "; Password =[^;]*;", "; Password =****;"));
                 conn = new SqlConnection(urlString + ";Pooling=False");
                 conn.Open();
 
@@ -736,8 +736,9 @@ namespace DemoProg.code {
 
         protected string convertToMd5Operation(string value) {
             value = value.Replace(" ", "").Replace("\n", "").Replace("\r", "").Replace("\r\n", "").Trim();
-            MD5 md5 = new MD5CryptoServiceProvider();
-            byte[] data = md5.ComputeHash(Encoding.UTF8.GetBytes(value));
+            byte[] data;
+            using (MD5 md5 = new MD5CryptoServiceProvider())
+                data = md5.ComputeHash(Encoding.UTF8.GetBytes(value));
             StringBuilder builder = new StringBuilder();
             for (int i = 0; i < data.Length; i++)
                 builder.Append(data[i].ToString("x2"));
@@ -843,10 +844,10 @@ namespace DemoProg.code {
                 int index = 1;
                 long timestamp = 0;
                 if (query.IndexOf(DBConstants.CURR_TIMESTAMP_PARAMETER) > -1) { // For parameterized timestamps
-                    // Each timestamp is the stored time minus the epoch offset in milliseconds and
-                    // minus the delay. The previous-time values also subtract the query delay,
-                    // which widens the window backwards.
-                    timestamp = dbProperty.getCurrTime() - (dbProperty.getQualatraEpocDiff() * 1000) - dbProperty.getDelayInterval();
+                    // Each timestamp is the stored time minus the epoch offset and the delay, both
+                    // in seconds and so multiplied by 1000. The previous-time values also subtract
+                    // the query delay, which widens the window backwards.
+                    timestamp = dbProperty.getCurrTime() - (dbProperty.getQualatraEpocDiff() * 1000) - (dbProperty.getDelayInterval() * 1000);
                     // Dictionary.Add throws if the key is already present. paramList is a field
                     // and is not cleared anywhere in this method, so a second call for the same
                     // parameter lands in the catch block and the query is returned only partly
@@ -856,7 +857,7 @@ namespace DemoProg.code {
                     DordatorLogger.Log(className, methodName, monType, statsName,"Setting current timestamp parameter at index = " + index + ", Start TimeStamp for query = " + timestamp + ", Epoch time = " + (dbProperty.getQualatraEpocDiff() * 1000) + ", Current Time = " + dbProperty.getCurrTime() + ", Delay interval = " + dbProperty.getDelayInterval());
                 }
                 if (query.IndexOf(DBConstants.PREV_TIMESTAMP_PARAMETER) > -1) {
-                    timestamp = dbProperty.getPrevTime() - (dbProperty.getQualatraEpocDiff() * 1000) - dbProperty.getDelayInterval() - dbProperty.getQueryDelayInMS();
+                    timestamp = dbProperty.getPrevTime() - (dbProperty.getQualatraEpocDiff() * 1000) - (dbProperty.getDelayInterval() * 1000) - dbProperty.getQueryDelayInMS();
                     paramList.Add("@" + DBConstants.PREV_TIMESTAMP_PARAMETER, timestamp);
                     query = query.Replace(DBConstants.PREV_TIMESTAMP_PARAMETER, "@" + DBConstants.PREV_TIMESTAMP_PARAMETER);
                     DordatorLogger.Log(className, methodName, monType, statsName,"Setting prev timestamp parameter at index = " + index + ", End Timestamp = " + timestamp + ", Epoch time = " + (dbProperty.getQualatraEpocDiff() * 1000) + ", Previous Time = " + dbProperty.getPrevTime() + ", Delay interval = " + dbProperty.getDelayInterval());
@@ -864,14 +865,14 @@ namespace DemoProg.code {
                 // The word boundary keeps $CURR_TIME and $PREV_TIME from matching inside the
                 // timestamp placeholders filled in above.
                 if (Regex.IsMatch(query, Regex.Escape(DBConstants.CURR_TIME_PARAMETER) + @"\b")) { // For parameterized time
-                    timestamp = dbProperty.getCurrTime() - (dbProperty.getQualatraEpocDiff() * 1000) - dbProperty.getDelayInterval();
+                    timestamp = dbProperty.getCurrTime() - (dbProperty.getQualatraEpocDiff() * 1000) - (dbProperty.getDelayInterval() * 1000);
                     TimeSpan ts = new TimeSpan(timestamp);
                     paramList.Add("@" + DBConstants.CURR_TIME_PARAMETER, timestamp);
                     query = Regex.Replace(query, Regex.Escape(DBConstants.CURR_TIME_PARAMETER) + @"\b", m => "@" + m.Value);
                     DordatorLogger.Log(className, methodName, monType, statsName,"Setting current time parameter at index = " + index + ", Start Time  for query = " + timestamp + ", Epoch time = " + (dbProperty.getQualatraEpocDiff() * 1000) + ", Current Time = " + dbProperty.getCurrTime() + ", TimeStamp = " + ts + ", Delay interval = " + dbProperty.getDelayInterval());
                 }
                 if (Regex.IsMatch(query, Regex.Escape(DBConstants.PREV_TIME_PARAMETER) + @"\b")) {
-                    timestamp = dbProperty.getPrevTime() - (dbProperty.getQualatraEpocDiff() * 1000) - dbProperty.getDelayInterval() - dbProperty.getQueryDelayInMS();
+                    timestamp = dbProperty.getPrevTime() - (dbProperty.getQualatraEpocDiff() * 1000) - (dbProperty.getDelayInterval() * 1000) - dbProperty.getQueryDelayInMS();
                     TimeSpan ts = new TimeSpan(timestamp);
                     paramList.Add("@" + DBConstants.PREV_TIME_PARAMETER, timestamp);
                     query = Regex.Replace(query, Regex.Escape(DBConstants.PREV_TIME_PARAMETER) + @"\b", m => "@" + m.Value);
@@ -899,7 +900,7 @@ namespace DemoProg.code {
                     } else if (replaceString[0].Equals(DBConstants.CARRAIGE_RETURN, StringComparison.CurrentCultureIgnoreCase) && replaceString[1].Equals(DBConstants.NOSPACE, StringComparison.CurrentCultureIgnoreCase)) {
                         value = value.Replace("\r", "");
                     } else if (replaceString[0].Equals(DBConstants.NEWLINE_CARRAIGE_RETURN, StringComparison.CurrentCultureIgnoreCase) && replaceString[1].Equals(DBConstants.NOSPACE, StringComparison.CurrentCultureIgnoreCase)) {
-                        value = value.Replace("\n\r", "");
+                        value = value.Replace("\r\n", "");
                     } else if (replaceString[1].Equals(DBConstants.NOSPACE, StringComparison.CurrentCultureIgnoreCase)) {
                         value = value.Replace(replaceString[0], "");
                     } else {

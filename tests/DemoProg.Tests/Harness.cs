@@ -75,14 +75,16 @@ namespace DemoProg.Tests
 
         /// <summary>
         /// Parses the arguments as Main does (setup sees the property first), then runs the cycles
-        /// of runOnce and returns the data lines they wrote.
+        /// of runOnce, each logging its error as runOnce does, and returns the data lines they
+        /// wrote. beforeCycle is called with each cycle's number before it runs.
         /// </summary>
-        public static List<string> Sample(string json, int cycles = 1, bool async = false, Action<DBMonProperty> setup = null)
+        public static List<string> Sample(string json, int cycles = 1, bool async = false, Action<DBMonProperty> setup = null,
+            Action<int> beforeCycle = null, string interval = "1000")
         {
             Program program = new Program();
             DBMonProperty property = Field<DBMonProperty>(program, "dbProperty");
             setup?.Invoke(property);
-            Assert.True(program.parseArgs(Args(WriteConfig(json), async)));
+            Assert.True(program.parseArgs(Args(WriteConfig(json), async, interval: interval)));
             DBMonGenericExecutor executor = new DBMonGenericExecutor();
             executor.initialize(Field<DBConfiguration>(program, "dbConfig"), property);
             long start = Length("datalog.txt");
@@ -90,9 +92,17 @@ namespace DemoProg.Tests
             {
                 for (int cycle = 0; cycle < cycles; cycle++)
                 {
-                    executor.createConnection(property);
-                    executor.setAndExecuteQuery();
-                    program.printData(executor);
+                    beforeCycle?.Invoke(cycle);
+                    try
+                    {
+                        executor.createConnection(property);
+                        executor.setAndExecuteQuery();
+                        program.printData(executor);
+                    }
+                    catch (Exception ex)
+                    {
+                        DordatorLogger.ErrorLog("Program", "runOnce", "", "", "Caught error in RunOnce " + ex);
+                    }
                 }
             }
             finally

@@ -55,20 +55,26 @@ namespace DemoProg.Tests
         {
             Harness.Server.RunSql("DROP TABLE IF EXISTS version_probe; CREATE TABLE version_probe (version TEXT, name TEXT);"
                 + " INSERT INTO version_probe VALUES ('15.0.2000.5', 'probe-sql');");
-            string json = """
+            string versionQuery = """
                 { "DataSeperator": ",", "Queries": [
                   { "Query": { "Version": [ { "ExecuteOnce": true, "Query": "SELECT version, name FROM version_probe" } ] },
                     "Metrics": [ { "ColumnID": 1, "DestinationID": 1, "Description": "version" },
                                  { "ColumnID": 2, "DestinationID": 2, "Description": "servername" } ] },
+                """;
+            string entries = """
                   { "Query": { "Version": [
                       { "min": "9.0.0.0", "max": "14.0.9999.9", "ExecuteEveryTime": true, "Query": "SELECT 'entry for 9 to 14'" },
                       { "min": "15.0.0.0", "ExecuteEveryTime": true, "Query": "SELECT 'entry from 15'" } ] },
                     "Metrics": [ { "ColumnID": 1, "DestinationID": 1, "Description": "entry" },
-                                 { "DestinationID": 2, "Description": "servername" } ] } ] }
+                                 { "DestinationID": 2, "Description": "servername" } ] }
                 """;
+            string json = versionQuery + entries + " ] }";
             DBMonProperty property = null;
             Assert.Equal(new[] { "entry from 15,probe-sql" }, Harness.Sample(json, setup: p => property = p));
             Assert.Equal(15020005, property.getVerison());
+            // A later query's entries are matched too, not cut short at its first one; the last
+            // query is the one run.
+            Assert.Equal(new[] { "entry from 15,probe-sql" }, Harness.Sample(versionQuery + entries + ", " + entries + " ] }"));
 
             Harness.Server.RunSql("UPDATE version_probe SET version = '14.0.1000.1'");
             Assert.Equal(new[] { "entry for 9 to 14,probe-sql" }, Harness.Sample(json));
@@ -172,14 +178,19 @@ namespace DemoProg.Tests
             Assert.Equal(new[] { "7,inventory", "7,master" }, Harness.Sample(Harness.Config("\"DataSeperator\": \",\"",
                 "{ " + EveryTime + ", \"Query\": \"SELECT '$TEST_RUN', name FROM databases ORDER BY name LIMIT @LIMIT\" }", two),
                 setup: p => { p.setTestRunParamValue(7); p.setLimit(2); }));
-            // The time placeholders go as SQL parameters: current time less the epoch difference.
-            Assert.Equal(new[] { "4000,4000" }, Harness.Sample(Harness.Config("\"DataSeperator\": \",\"",
+            // The time placeholders go as SQL parameters: current time less the epoch difference
+            // and the delay, both in seconds.
+            Assert.Equal(new[] { "3000,3000" }, Harness.Sample(Harness.Config("\"DataSeperator\": \",\"",
                 "{ " + EveryTime + ", \"Query\": \"SELECT $CURR_TIMESTAMP, $CURR_TIME\" }", two),
-                setup: p => { p.setCurrTime(5000); p.setQualatraEpocDiff(1); }));
+                setup: p => { p.setCurrTime(5000); p.setQualatraEpocDiff(1); p.setDelayInterval(1); }));
             // A version entry's ReplaceBy fills the interval and threshold.
             Assert.Equal(new[] { "1000,3000" }, Harness.Sample(Harness.Config("\"DataSeperator\": \",\"",
                 "{ " + EveryTime + ", \"ReplaceBy\": \"Interval\", \"Query\": \"SELECT @Interval, @Threshold\" }", two),
                 setup: p => p.setThreshold(3)));
+            // A cumulative interval loses the delay (in seconds) and the query delay (in ms).
+            Assert.Equal(new[] { "53000" }, Harness.Sample(Harness.Config("\"DataSeperator\": \",\", \"Cumulative\": true",
+                "{ " + EveryTime + ", \"ReplaceBy\": \"Interval\", \"Query\": \"SELECT @Interval\" }", Harness.Column(1)),
+                setup: p => { p.setDelayInterval(5); p.setQueryDelayInMS(2000); }, interval: "60000"));
             Assert.Equal(new[] { "30" }, Harness.Sample(Harness.Config("\"DataSeperator\": \",\"",
                 "{ " + EveryTime + ", \"ReplaceBy\": \"IntervalInSec\", \"Query\": \"SELECT @IntervalInSec\" }", Harness.Column(1)),
                 setup: p => p.setIntervalInSec(30)));
@@ -187,7 +198,7 @@ namespace DemoProg.Tests
             string cumulative = Harness.Config("\"DataSeperator\": \",\", \"Cumulative\": true",
                 "{ " + EveryTime + ", \"Query\": \"SELECT $PREV_TIMESTAMP\" }", Harness.Column(1));
             Assert.Empty(Harness.Sample(cumulative));
-            Assert.Equal(new[] { "2000" }, Harness.Sample(cumulative, setup: p => p.setPrevTime(2000)));
+            Assert.Equal(new[] { "2000" }, Harness.Sample(cumulative, setup: p => { p.setPrevTime(3000); p.setDelayInterval(1); }));
         }
     }
 }
