@@ -130,8 +130,8 @@ namespace DemoProg.code
                         dbConfig.setCumulative(Convert.ToBoolean(jsonData.GetValue(DBConstants.CUMULATIVE, StringComparison.CurrentCultureIgnoreCase).ToString()));
 
                     // fetch row wise data 
-                    if (jsonData.GetValue(DBConstants.FETCH_ROW_WISW_DATA, StringComparison.CurrentCultureIgnoreCase) != null)
-                        dbConfig.setFetchRowWiseData(Convert.ToBoolean(jsonData.GetValue(DBConstants.FETCH_ROW_WISW_DATA, StringComparison.CurrentCultureIgnoreCase).ToString()));
+                    if (jsonData.GetValue(DBConstants.FETCH_ROW_WISE_DATA, StringComparison.CurrentCultureIgnoreCase) != null)
+                        dbConfig.setFetchRowWiseData(Convert.ToBoolean(jsonData.GetValue(DBConstants.FETCH_ROW_WISE_DATA, StringComparison.CurrentCultureIgnoreCase).ToString()));
 
 
                     // key coulumn check
@@ -146,7 +146,7 @@ namespace DemoProg.code
                     }
 
                     if (jsonData.GetValue(DBConstants.VALIDATE_COLUMN, StringComparison.CurrentCultureIgnoreCase) != null)
-                        dbConfig.setValidateColumnl(Convert.ToInt32(jsonData.GetValue(DBConstants.VALIDATE_COLUMN, StringComparison.CurrentCultureIgnoreCase).ToString()));
+                        dbConfig.setValidateColumn(Convert.ToInt32(jsonData.GetValue(DBConstants.VALIDATE_COLUMN, StringComparison.CurrentCultureIgnoreCase).ToString()));
                     // compare check
                     if (jsonData.GetValue(DBConstants.COMPARE, StringComparison.CurrentCultureIgnoreCase) != null)
                         dbConfig.setCompare(jsonData.GetValue(DBConstants.COMPARE, StringComparison.CurrentCultureIgnoreCase).ToString());
@@ -240,7 +240,7 @@ namespace DemoProg.code
                                             // query, it is not decoded and no parameters are
                                             // replaced.
                                             for (int queryCount = 0; queryCount < jMulQueries.Count; queryCount++)
-                                                dbVersionInfo.setMultpleQueryList(jMulQueries[queryCount].ToString());
+                                                dbVersionInfo.setMultipleQueryList(jMulQueries[queryCount].ToString());
                                         }
 
                                         dbQueryConfiguration.AddVerionWiseQueryInfo(dbVersionInfo);
@@ -530,8 +530,8 @@ namespace DemoProg.code
                                 dbConfig.setCumulative(Convert.ToBoolean(statsObject.GetValue(DBConstants.CUMULATIVE, StringComparison.CurrentCultureIgnoreCase).ToString()));
 
                             // fetch row wise data 
-                            if (statsObject.GetValue(DBConstants.FETCH_ROW_WISW_DATA, StringComparison.CurrentCultureIgnoreCase) != null)
-                                dbConfig.setFetchRowWiseData(Convert.ToBoolean(statsObject.GetValue(DBConstants.FETCH_ROW_WISW_DATA, StringComparison.CurrentCultureIgnoreCase).ToString()));
+                            if (statsObject.GetValue(DBConstants.FETCH_ROW_WISE_DATA, StringComparison.CurrentCultureIgnoreCase) != null)
+                                dbConfig.setFetchRowWiseData(Convert.ToBoolean(statsObject.GetValue(DBConstants.FETCH_ROW_WISE_DATA, StringComparison.CurrentCultureIgnoreCase).ToString()));
 
 
                             // key coulumn check
@@ -544,7 +544,7 @@ namespace DemoProg.code
                             }
 
                             if (statsObject.GetValue(DBConstants.VALIDATE_COLUMN, StringComparison.CurrentCultureIgnoreCase) != null)
-                                dbConfig.setValidateColumnl(Convert.ToInt32(statsObject.GetValue(DBConstants.VALIDATE_COLUMN, StringComparison.CurrentCultureIgnoreCase).ToString()));
+                                dbConfig.setValidateColumn(Convert.ToInt32(statsObject.GetValue(DBConstants.VALIDATE_COLUMN, StringComparison.CurrentCultureIgnoreCase).ToString()));
                             // compare check
                             if (statsObject.GetValue(DBConstants.COMPARE, StringComparison.CurrentCultureIgnoreCase) != null)
                                 dbConfig.setCompare(statsObject.GetValue(DBConstants.COMPARE, StringComparison.CurrentCultureIgnoreCase).ToString());
@@ -627,7 +627,7 @@ namespace DemoProg.code
                                                 {
                                                     JArray jMulQueries = (JArray)versionObjectValue.GetValue(DBConstants.MULTIPLE_QUERIES, StringComparison.CurrentCultureIgnoreCase);
                                                     for (int queryCount = 0; queryCount < jMulQueries.Count; queryCount++)
-                                                        dbVersionInfo.setMultpleQueryList(jMulQueries[queryCount].ToString());
+                                                        dbVersionInfo.setMultipleQueryList(jMulQueries[queryCount].ToString());
                                                 }
 
                                                 DordatorLogger.Log(className, methodName, monType, statsType,

@@ -307,7 +307,7 @@ namespace DemoProg.code
                     currRow.setData(dbProperty.getServerDestinationId(), dbProperty.getServer(), time);
 
                     String colVal;
-                    long columnID = currRow.getDatMapSize()+1;
+                    long columnID = currRow.getDataMapSize()+1;
 
                     foreach (String col in dbProperty.getRealTimeGraphList())
                     {
@@ -318,7 +318,7 @@ namespace DemoProg.code
                                 // Each new column ID is the current map size + 1, e.g. with 3
                                 // entries the next ID is 4, so IDs follow the order entries are
                                 // added.
-                                columnID = currRow.getDatMapSize() + 1; //increment & get new column
+                                columnID = currRow.getDataMapSize() + 1; //increment & get new column
 
                                 // A name missing from the result throws KeyNotFoundException; the
                                 // catch then stores an empty value under the same column ID.

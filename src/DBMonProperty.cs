@@ -371,7 +371,7 @@ namespace DemoProg.code
             this.maxVecPersistsCount = maxVecPersistsCount;
         }
 
-        public long getVerison()
+        public long getVersion()
         {
             return version;
         }

@@ -336,19 +336,19 @@ namespace DemoProg.code {
                         } else if (verionWiseQueryInfo.getExecuteEveryTime()) {
                             // A version of 0 means no version was found, and the first entry is
                             // selected in that case.
-                            if (dbProperty.getVerison() == 0) {
+                            if (dbProperty.getVersion() == 0) {
                                 queryExecuteIndex = 0;
                                 break;
                             }
-                            if (dbProperty.getVerison() != -123456789) {
+                            if (dbProperty.getVersion() != -123456789) {
                                 // A maximum version that formats to 0 means the range has no upper
                                 // bound, so only the minimum is checked.
                                 if (fmtVersion(verionWiseQueryInfo.getMaxVer()) == 0) {
-                                    if (dbProperty.getVerison() >= fmtVersion(verionWiseQueryInfo.getMinVer())) {
+                                    if (dbProperty.getVersion() >= fmtVersion(verionWiseQueryInfo.getMinVer())) {
                                         queryExecuteIndex = j;
                                         break;
                                     }
-                                } else if (dbProperty.getVerison() >= fmtVersion(verionWiseQueryInfo.getMinVer()) && dbProperty.getVerison() <= fmtVersion(verionWiseQueryInfo.getMaxVer())) {
+                                } else if (dbProperty.getVersion() >= fmtVersion(verionWiseQueryInfo.getMinVer()) && dbProperty.getVersion() <= fmtVersion(verionWiseQueryInfo.getMaxVer())) {
                                     queryExecuteIndex = j;
                                     break;
                                 }
@@ -524,7 +524,7 @@ namespace DemoProg.code {
                         }
                     }
                 }
-                DordatorLogger.Log(className, methodName, monType, statsName,"Version = " + dbProperty.getVerison() + ", Server - " + dbProperty.getServer());
+                DordatorLogger.Log(className, methodName, monType, statsName,"Version = " + dbProperty.getVersion() + ", Server - " + dbProperty.getServer());
                 if (!isRecordFound) {
                     return false;
                 }
@@ -897,9 +897,9 @@ namespace DemoProg.code {
                         value = Regex.Replace(value, @"\s+", "");
                     } else if (replaceString[0].Equals(DBConstants.NEWLINE, StringComparison.CurrentCultureIgnoreCase) && replaceString[1].Equals(DBConstants.NOSPACE, StringComparison.CurrentCultureIgnoreCase)) {
                         value = value.Replace("\n", "");
-                    } else if (replaceString[0].Equals(DBConstants.CARRAIGE_RETURN, StringComparison.CurrentCultureIgnoreCase) && replaceString[1].Equals(DBConstants.NOSPACE, StringComparison.CurrentCultureIgnoreCase)) {
+                    } else if (replaceString[0].Equals(DBConstants.CARRIAGE_RETURN, StringComparison.CurrentCultureIgnoreCase) && replaceString[1].Equals(DBConstants.NOSPACE, StringComparison.CurrentCultureIgnoreCase)) {
                         value = value.Replace("\r", "");
-                    } else if (replaceString[0].Equals(DBConstants.NEWLINE_CARRAIGE_RETURN, StringComparison.CurrentCultureIgnoreCase) && replaceString[1].Equals(DBConstants.NOSPACE, StringComparison.CurrentCultureIgnoreCase)) {
+                    } else if (replaceString[0].Equals(DBConstants.NEWLINE_CARRIAGE_RETURN, StringComparison.CurrentCultureIgnoreCase) && replaceString[1].Equals(DBConstants.NOSPACE, StringComparison.CurrentCultureIgnoreCase)) {
                         value = value.Replace("\r\n", "");
                     } else if (replaceString[1].Equals(DBConstants.NOSPACE, StringComparison.CurrentCultureIgnoreCase)) {
                         value = value.Replace(replaceString[0], "");

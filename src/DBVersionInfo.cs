@@ -105,7 +105,7 @@ namespace DemoProg.code
         /// <summary>
         /// Appends one query per call, in call order.
         /// </summary>
-        public void setMultpleQueryList(String query)
+        public void setMultipleQueryList(String query)
         {
             multipleQueryList.Add(query);
         }

@@ -493,7 +493,7 @@ namespace DemoProg.code
         /// <summary>
         /// Returns null when no connection is registered for this type.
         /// </summary>
-        public DBConnectionConfig getConneUrlMap(int type)
+        public DBConnectionConfig getConnUrlMap(int type)
         {
             DBConnectionConfig dBConnectionConfig = null;
             connUrlMap.TryGetValue(type, out dBConnectionConfig);
@@ -536,7 +536,7 @@ namespace DemoProg.code
             return validateColumn;
         }
 
-        public void setValidateColumnl(int validateColumn)
+        public void setValidateColumn(int validateColumn)
         {
             this.validateColumn = validateColumn;
         }
@@ -644,7 +644,7 @@ public class DBConstants
 
         public static readonly string STATSTYPE = "statsType";
         public static readonly string DATASEPERATOR = "DataSeperator";
-        public static readonly string PERVMAP = "PrevMap";
+        public static readonly string PREVMAP = "PrevMap";
         public static readonly string FIRST_TIME_QUERY = "FirstTimeQuery";
 
         public static readonly string VECTORCOLUMNID = "VectorColumnID";
@@ -654,7 +654,7 @@ public class DBConstants
         public static readonly string CUMULATIVE = "Cumulative";
         public static readonly string KEYCOLUMN = "KeyColumn";
         public static readonly string VALIDATE_COLUMN = "ValidateColumn";
-        public static readonly string FETCH_ROW_WISW_DATA = "FetchRowWiseData";
+        public static readonly string FETCH_ROW_WISE_DATA = "FetchRowWiseData";
         public static readonly string CONVERT_DIGEST = "ConvertDigest";
         public static readonly string DIGEST_LIST = "DigestList";
         public static readonly string DIGEST_REPLACE_PATTERN = "ReplacePattern";   
@@ -665,8 +665,8 @@ public class DBConstants
         public static readonly string HTML_DECODE = "HtmlDecode";
         public static readonly string MULTISPACE = "multispace";
         public static readonly string NEWLINE = "newline";
-        public static readonly string CARRAIGE_RETURN = "carriagereturn";
-        public static readonly string NEWLINE_CARRAIGE_RETURN = "newlinecarriagereturn";
+        public static readonly string CARRIAGE_RETURN = "carriagereturn";
+        public static readonly string NEWLINE_CARRIAGE_RETURN = "newlinecarriagereturn";
         public static readonly string COMPARE = "Compare";
 
         public static readonly string NOT_EQUAL_TO = "not_equal_to";
@@ -739,7 +739,7 @@ public class DBConstants
             return dataMap;
         }
 
-        public long getDatMapSize()
+        public long getDataMapSize()
         {
             return dataMap.Count;
         }

@@ -71,7 +71,7 @@ namespace DemoProg.Tests
             string json = versionQuery + entries + " ] }";
             DBMonProperty property = null;
             Assert.Equal(new[] { "entry from 15,probe-sql" }, Harness.Sample(json, setup: p => property = p));
-            Assert.Equal(15020005, property.getVerison());
+            Assert.Equal(15020005, property.getVersion());
             // A later query's entries are matched too, not cut short at its first one; the last
             // query is the one run.
             Assert.Equal(new[] { "entry from 15,probe-sql" }, Harness.Sample(versionQuery + entries + ", " + entries + " ] }"));

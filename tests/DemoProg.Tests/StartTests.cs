@@ -47,9 +47,9 @@ namespace DemoProg.Tests
             Assert.True(program.parseArgs(new[] { Harness.WriteConfig(json), "db-host", "1433", "u", "p", "true", "5000" }));
 
             DBConfiguration config = Harness.Field<DBConfiguration>(program, "dbConfig");
-            Assert.Equal("url-zero", config.getConneUrlMap(0).getConnUrl());
-            Assert.Equal("driver-zero", config.getConneUrlMap(0).getDriver());
-            Assert.Equal("url-one", config.getConneUrlMap(1).getConnUrl());
+            Assert.Equal("url-zero", config.getConnUrlMap(0).getConnUrl());
+            Assert.Equal("driver-zero", config.getConnUrlMap(0).getDriver());
+            Assert.Equal("url-one", config.getConnUrlMap(1).getConnUrl());
             Assert.Equal(",", config.getDataSeperator());
             Assert.Equal(new List<int> { 2, 1 }, config.getVectorColID());
 
