@@ -243,7 +243,7 @@ namespace DemoProg.code
                                                 dbVersionInfo.setMultipleQueryList(jMulQueries[queryCount].ToString());
                                         }
 
-                                        dbQueryConfiguration.AddVerionWiseQueryInfo(dbVersionInfo);
+                                        dbQueryConfiguration.AddVersionWiseQueryInfo(dbVersionInfo);
 
                                     }
                                 }
@@ -633,7 +633,7 @@ namespace DemoProg.code
                                                 DordatorLogger.Log(className, methodName, monType, statsType,
                                                 "Version Info - " + dbVersionInfo.ToString());
 
-                                                dbQueryConfiguration.AddVerionWiseQueryInfo(dbVersionInfo);
+                                                dbQueryConfiguration.AddVersionWiseQueryInfo(dbVersionInfo);
 
                                             }
                                         }

@@ -12,7 +12,7 @@ namespace DemoProg.code
     {
         private String className = "DBQueryConfiguration";
         private  List<DBMetricInfo> metricMetaInfo = new List<DBMetricInfo>();
-		private List<DBVersionInfo> verionWiseQueryInfo = new List<DBVersionInfo>();
+		private List<DBVersionInfo> versionWiseQueryInfo = new List<DBVersionInfo>();
 		
 		/// <summary>
 		/// This returns the live list, so the caller can change it directly.
@@ -29,12 +29,12 @@ namespace DemoProg.code
         /// <summary>
         /// This returns the live list, not a copy.
         /// </summary>
-        public List<DBVersionInfo> getVerionWiseQueryInfo(){
-            return verionWiseQueryInfo;
+        public List<DBVersionInfo> getVersionWiseQueryInfo(){
+            return versionWiseQueryInfo;
         }
 
-        public void AddVerionWiseQueryInfo(DBVersionInfo verionWiseQueryInfo){
-            this.verionWiseQueryInfo.Add(verionWiseQueryInfo);
+        public void AddVersionWiseQueryInfo(DBVersionInfo versionWiseQueryInfo){
+            this.versionWiseQueryInfo.Add(versionWiseQueryInfo);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace DemoProg.code
         /// does not use it.
         /// </summary>
         public String toString(){
-            return className + " : [verionWiseQueryInfo Count = " + verionWiseQueryInfo.Count.ToString() + ", metricMetaDataList Count = " + metricMetaInfo.Count.ToString() + "]";
+            return className + " : [verionWiseQueryInfo Count = " + versionWiseQueryInfo.Count.ToString() + ", metricMetaDataList Count = " + metricMetaInfo.Count.ToString() + "]";
         }
     }
 }

@@ -42,7 +42,7 @@ namespace DemoProg.code {
         public List<DBDataModel> currVecList = null;
         protected List<DBVersionInfo> versionInfoArr = null;
         protected List<DBMetricInfo> metricInfoArrList = null;
-        private DBVersionInfo verionWiseQueryInfo = null;
+        private DBVersionInfo versionWiseQueryInfo = null;
         protected Program dBMonitors = null;
         private long seqID = -1;
         private List<long> delSeqID = null;
@@ -308,32 +308,32 @@ namespace DemoProg.code {
             DordatorLogger.Log(className, methodName, monType, statsName,"Method called." + queryConfig);
             try {
                 for (int queryCount = 0; queryCount < queryConfig.Count; queryCount++) {
-                    versionInfoArr = queryConfig[queryCount].getVerionWiseQueryInfo();
+                    versionInfoArr = queryConfig[queryCount].getVersionWiseQueryInfo();
                     metricInfoArrList = queryConfig[queryCount].getMetricMetaDataList();
                     for (int j = 0; j < versionInfoArr.Count; j++) {
-                        verionWiseQueryInfo = versionInfoArr[j];
+                        versionWiseQueryInfo = versionInfoArr[j];
                         // The first-time query replaces the regular one only while isFirstTime
                         // holds. Once a subclass clears that flag, the regular query is used.
-                        if (verionWiseQueryInfo.getFirstTimeQuery() != null && verionWiseQueryInfo.getFirstTimeQuery().Length > 0 && isFirstTime) {
-                            query = HttpUtility.UrlDecode(verionWiseQueryInfo.getFirstTimeQuery());
+                        if (versionWiseQueryInfo.getFirstTimeQuery() != null && versionWiseQueryInfo.getFirstTimeQuery().Length > 0 && isFirstTime) {
+                            query = HttpUtility.UrlDecode(versionWiseQueryInfo.getFirstTimeQuery());
                         } else {
-                            query = HttpUtility.UrlDecode(verionWiseQueryInfo.getQuery());
+                            query = HttpUtility.UrlDecode(versionWiseQueryInfo.getQuery());
                         }
-                        bool executeOnce = verionWiseQueryInfo.getExecuteOnce();
+                        bool executeOnce = versionWiseQueryInfo.getExecuteOnce();
                         // Execute-once entries are switched off after their first run, so later
                         // cycles skip straight to the version-matched query. The query is set to
                         // null so it is not returned as the query to run.
                         if (executeOnce) {
-                            bool queryStatus = executeQueryOnce(query, metricInfoArrList, verionWiseQueryInfo.isDatabaseQuery());
-                            verionWiseQueryInfo.setExecuteOnce(false);
+                            bool queryStatus = executeQueryOnce(query, metricInfoArrList, versionWiseQueryInfo.isDatabaseQuery());
+                            versionWiseQueryInfo.setExecuteOnce(false);
                             if (!queryStatus) {
                                 DordatorLogger.ErrorLog(className, methodName, monType, statsName,"Unable to get data for query - " + query);
                                 return null;
                             }
                             query = null;
-                        } else if (queryExecuteIndex == j && verionWiseQueryInfo.getExecuteEveryTime()) {
+                        } else if (queryExecuteIndex == j && versionWiseQueryInfo.getExecuteEveryTime()) {
                             break;
-                        } else if (verionWiseQueryInfo.getExecuteEveryTime()) {
+                        } else if (versionWiseQueryInfo.getExecuteEveryTime()) {
                             // A version of 0 means no version was found, and the first entry is
                             // selected in that case.
                             if (dbProperty.getVersion() == 0) {
@@ -343,22 +343,22 @@ namespace DemoProg.code {
                             if (dbProperty.getVersion() != -123456789) {
                                 // A maximum version that formats to 0 means the range has no upper
                                 // bound, so only the minimum is checked.
-                                if (fmtVersion(verionWiseQueryInfo.getMaxVer()) == 0) {
-                                    if (dbProperty.getVersion() >= fmtVersion(verionWiseQueryInfo.getMinVer())) {
+                                if (fmtVersion(versionWiseQueryInfo.getMaxVer()) == 0) {
+                                    if (dbProperty.getVersion() >= fmtVersion(versionWiseQueryInfo.getMinVer())) {
                                         queryExecuteIndex = j;
                                         break;
                                     }
-                                } else if (dbProperty.getVersion() >= fmtVersion(verionWiseQueryInfo.getMinVer()) && dbProperty.getVersion() <= fmtVersion(verionWiseQueryInfo.getMaxVer())) {
+                                } else if (dbProperty.getVersion() >= fmtVersion(versionWiseQueryInfo.getMinVer()) && dbProperty.getVersion() <= fmtVersion(versionWiseQueryInfo.getMaxVer())) {
                                     queryExecuteIndex = j;
                                     break;
                                 }
                             }
                         }
                     }
-                    DordatorLogger.Log(className, methodName, monType, statsName,"queryExecuteIndex - " + queryExecuteIndex + ", verionWiseQueryInfo.isExecuteEveryTime() - " + verionWiseQueryInfo.getExecuteEveryTime());
+                    DordatorLogger.Log(className, methodName, monType, statsName,"queryExecuteIndex - " + queryExecuteIndex + ", verionWiseQueryInfo.isExecuteEveryTime() - " + versionWiseQueryInfo.getExecuteEveryTime());
                     // Interval placeholders are filled in only when a version-matched query was
                     // chosen. Otherwise the query built by the loop is returned unchanged.
-                    if (queryExecuteIndex != -1 && verionWiseQueryInfo.getExecuteEveryTime()) {
+                    if (queryExecuteIndex != -1 && versionWiseQueryInfo.getExecuteEveryTime()) {
                         // A cumulative query that needs the previous time cannot run before any
                         // previous time exists, so the first cycle returns SUCCESS as a marker
                         // string instead of a query.
@@ -367,8 +367,8 @@ namespace DemoProg.code {
                         }
 
                         query = getParametrizedQuery(query);
-                         if (verionWiseQueryInfo.getReplaceBy() != null && verionWiseQueryInfo.getReplaceBy().Length > 0) {
-                            string replaceByStr = HttpUtility.UrlDecode(verionWiseQueryInfo.getReplaceBy());
+                         if (versionWiseQueryInfo.getReplaceBy() != null && versionWiseQueryInfo.getReplaceBy().Length > 0) {
+                            string replaceByStr = HttpUtility.UrlDecode(versionWiseQueryInfo.getReplaceBy());
                              // "IntervalInSec" is checked before "Interval" because the shorter
                              // name also matches the longer one.
                              if (replaceByStr.IndexOf("IntervalInSec") > -1) {

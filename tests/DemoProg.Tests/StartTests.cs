@@ -54,7 +54,7 @@ namespace DemoProg.Tests
             Assert.Equal(new List<int> { 2, 1 }, config.getVectorColID());
 
             DBQueryConfiguration query = Assert.Single(config.getQueryConfiguration());
-            List<DBVersionInfo> versions = query.getVerionWiseQueryInfo();
+            List<DBVersionInfo> versions = query.getVersionWiseQueryInfo();
             Assert.Equal(2, versions.Count);
             Assert.True(versions[0].getExecuteOnce() && versions[0].isDatabaseQuery() && !versions[0].getExecuteEveryTime());
             Assert.Equal(("0", "0"), (versions[0].getMinVer(), versions[0].getMaxVer()));
