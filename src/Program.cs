@@ -17,13 +17,13 @@ public class Program
 
                 static void Main(string[] args)
                 {
-                        Program obj = new Program();
+                        Program program = new Program();
 
-                        bool ret = obj.parseArgs(args);
+                        bool ret = program.parseArgs(args);
                         if (ret==false )
                                 return;
 
-                        obj.runOnce();
+                        program.runOnce();
                 }
 
                 public bool parseArgs(string [] args)
@@ -180,12 +180,12 @@ namespace DemoProg.code
         /// working directory, and each stream is wrapped so writes from several threads are
         /// serialized.
         /// </summary>
-        static StreamWriter writer = new StreamWriter(logFilePath, true);
-        static TextWriter safeWriter = TextWriter.Synchronized(writer);
-        static StreamWriter writer2 = new StreamWriter(datalogFilePath, true);
-        static TextWriter safeWriter2 = TextWriter.Synchronized(writer2);
-        static StreamWriter writer3 = new StreamWriter(errorlogFilePath, true);
-        static TextWriter safeWriter3 = TextWriter.Synchronized(writer3);
+        static StreamWriter logWriter = new StreamWriter(logFilePath, true);
+        static TextWriter safeLogWriter = TextWriter.Synchronized(logWriter);
+        static StreamWriter dataWriter = new StreamWriter(datalogFilePath, true);
+        static TextWriter safeDataWriter = TextWriter.Synchronized(dataWriter);
+        static StreamWriter errorWriter = new StreamWriter(errorlogFilePath, true);
+        static TextWriter safeErrorWriter = TextWriter.Synchronized(errorWriter);
 
         public static void Log(string className, string methodName, string monType, string statsType, string msg)
         {
@@ -202,14 +202,14 @@ namespace DemoProg.code
                     DeleteLogFile(logFile, 1);
                 }
 
-                safeWriter.WriteLine(logMsg);
-                safeWriter.Flush();
+                safeLogWriter.WriteLine(logMsg);
+                safeLogWriter.Flush();
             }
             catch (Exception ex)
             {
                 // A failure to write the activity log is reported in the error log.
-                safeWriter3.WriteLine("Failed to log message: " + ex.Message);
-                safeWriter3.Flush();
+                safeErrorWriter.WriteLine("Failed to log message: " + ex.Message);
+                safeErrorWriter.Flush();
             }
         }
 
@@ -226,13 +226,13 @@ namespace DemoProg.code
                     DeleteLogFile(logFile, 2);
                 }
 
-                safeWriter2.WriteLine(logMsg);
-                safeWriter2.Flush();
+                safeDataWriter.WriteLine(logMsg);
+                safeDataWriter.Flush();
             }
             catch (Exception ex)
             {
-                safeWriter3.WriteLine("Failed to log message: " + ex.Message);
-                safeWriter3.Flush();
+                safeErrorWriter.WriteLine("Failed to log message: " + ex.Message);
+                safeErrorWriter.Flush();
             }
         }
 
@@ -250,13 +250,13 @@ namespace DemoProg.code
                     DeleteLogFile(logFile, 3);
                 }
 
-                safeWriter3.WriteLine(logMsg);
-                safeWriter3.Flush();
+                safeErrorWriter.WriteLine(logMsg);
+                safeErrorWriter.Flush();
             }
             catch (Exception ex)
             {
-                safeWriter3.WriteLine("Failed to log message: " + ex.Message);
-                safeWriter3.Flush();
+                safeErrorWriter.WriteLine("Failed to log message: " + ex.Message);
+                safeErrorWriter.Flush();
             }
         }
 
@@ -272,29 +272,29 @@ namespace DemoProg.code
             {
                 if (filetype == 1)
                 {
-                    writer.Close();
+                    logWriter.Close();
                     File.Delete(logFile.FullName);
-                    writer = new StreamWriter(logFilePath, true);
-                    safeWriter = TextWriter.Synchronized(writer);
+                    logWriter = new StreamWriter(logFilePath, true);
+                    safeLogWriter = TextWriter.Synchronized(logWriter);
                 }  
                 else if(filetype == 2)
                 {
-                    writer2.Close();
+                    dataWriter.Close();
                     File.Delete(logFile.FullName);
-                    writer2 = new StreamWriter(datalogFilePath, true);
-                    safeWriter2 = TextWriter.Synchronized(writer2);
+                    dataWriter = new StreamWriter(datalogFilePath, true);
+                    safeDataWriter = TextWriter.Synchronized(dataWriter);
                 } else
                 {
-                    writer3.Close();
+                    errorWriter.Close();
                     File.Delete(logFile.FullName);
-                    writer3 = new StreamWriter(errorlogFilePath, true);
-                    safeWriter3 = TextWriter.Synchronized(writer3);
+                    errorWriter = new StreamWriter(errorlogFilePath, true);
+                    safeErrorWriter = TextWriter.Synchronized(errorWriter);
                 }
             }
             catch (Exception ex)
             {
-                safeWriter3.WriteLine("Failed to delete log file: " + ex.Message);
-                safeWriter3.Flush();
+                safeErrorWriter.WriteLine("Failed to delete log file: " + ex.Message);
+                safeErrorWriter.Flush();
             }
         }
     }
