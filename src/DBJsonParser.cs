@@ -336,7 +336,7 @@ namespace DemoProg.code
 
                                     // PrefixAppend is also matched case-sensitively.
                                     if (metricObject.GetValue("PrefixAppend") != null)
-                                        metricInfo.setPrefixAppend((metricObject.GetValue("PrefixAppend").ToString()));
+                                        metricInfo.setPrefixAppend(metricObject.GetValue("PrefixAppend").ToString());
 
                                     if (metricObject.GetValue("ReplaceBy", StringComparison.CurrentCultureIgnoreCase) != null)
                                     {
@@ -712,7 +712,7 @@ namespace DemoProg.code
                                             }
 
                                             if (metricObject.GetValue("PrefixAppend") != null)
-                                                metricInfo.setPrefixAppend((metricObject.GetValue("PrefixAppend").ToString()));
+                                                metricInfo.setPrefixAppend(metricObject.GetValue("PrefixAppend").ToString());
 
                                             if (metricObject.GetValue("ReplaceBy", StringComparison.CurrentCultureIgnoreCase) != null)
                                             {

@@ -452,7 +452,7 @@ namespace DemoProg.code {
                         List<String> dbListFromProp = new List<String>();
                         while (reader.Read()) {                            
                             if (dbProperty.isDatabaseFlag()) {
-                                dbListFromDB.Add((reader.GetString(0))?.ToLowerInvariant());
+                                dbListFromDB.Add(reader.GetString(0)?.ToLowerInvariant());
                             } else {
                                 dbListFromDB.Add(reader.GetString(0));
                             }                            
@@ -503,7 +503,7 @@ namespace DemoProg.code {
                                             version = "0";
                                         }
                                         long dbVersion = -1;
-                                        if ((version) != null) {
+                                        if (version != null) {
                                             dbVersion = fmtVersion(version);
                                         }
                                         if (dbVersion != -1) {
@@ -691,7 +691,7 @@ namespace DemoProg.code {
                         // The cut is made at the maximum length and a marker is appended, so a
                         // maximum of 10 on a 25-character value gives 10 characters plus
                         // "....Partial Data".
-                        value = value.Substring(0, (int)metricInfo.getMaxSize()) + "....Partial Data";
+                        value = value.Substring(0, metricInfo.getMaxSize()) + "....Partial Data";
                     }
                 }
 
@@ -827,7 +827,7 @@ namespace DemoProg.code {
                     // Value can be null at this point, for example when the mapping returned a
                     // null alternate. The exception is caught and null is returned.
                     if (value.Length > metricInfo.getMaxSize()) {
-                        value = value.Substring(0, (int)metricInfo.getMaxSize()) + "....Partial Data";
+                        value = value.Substring(0, metricInfo.getMaxSize()) + "....Partial Data";
                     }
                 }
             }catch (Exception ex) {

@@ -98,7 +98,7 @@ public class Program
                                                 // so connection time counts against the interval.
                                                 startTime = DordatorUtils.getCurrentMilliSeconds();
                                                 dbExecutor.createConnection(dbProperty);
-                                                bool flag =  dbExecutor.setAndExecuteQuery();
+                                                dbExecutor.setAndExecuteQuery();
                                                 printData(dbExecutor);
                                         }
                                         catch(Exception ex)
@@ -796,8 +796,6 @@ public class DBConstants
                 for (int i = 1; i <= dataMap.Count(); i++)
                 {
                     string val = dataMap[i]?.Trim();
-                    if (val != null)
-                        val = val.Trim();
 
                     if (metricList != null)
                     {
@@ -823,7 +821,7 @@ public class DBConstants
                                     // the same value.
                                     if (metricInfo.getMultiplyBy() > 1 && !(val.Equals(metricInfo.getAlternateVal(), StringComparison.CurrentCultureIgnoreCase)) && val.Length > 0)
                                     {
-                                        val = val = (Convert.ToDouble(val) * metricInfo.getMultiplyBy()).ToString();
+                                        val = (Convert.ToDouble(val) * metricInfo.getMultiplyBy()).ToString();
                                     }
                                     // Every printed value is followed by a separator, so the
                                     // buffer always ends with one.
