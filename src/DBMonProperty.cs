@@ -771,9 +771,7 @@ namespace DemoProg.code
         //Replacement Methods
         public String getDatabaseURL() //Helper method to add replace host, port and dbname in url
         {
-            // The log label reads "setDatabaseURL" while the method is getDatabaseURL. Search logs
-            // by that label.
-            string methodName = "setDatabaseURL";
+            string methodName = "getDatabaseURL";
 
             // The URL is built anew from the databaseUrl template on every call, which keeps its
             // placeholders, so a changed host, port or token is applied the next time.

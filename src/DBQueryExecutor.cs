@@ -68,7 +68,7 @@ namespace DemoProg.code {
         /// <param name="dbconfig">DBConfiguration object</param>
         /// <param name="dBMonProperty">DBMonProperty object</param>
         public void initialize(DBConfiguration dbconfig,DBMonProperty dBMonProperty) {
-            DordatorLogger.Log(className, "Nullpointer", monType, statsName,"dbconfig." + dbconfig);
+            DordatorLogger.Log(className, "initialize", monType, statsName,"dbconfig." + dbconfig);
             dbConfig = dbconfig;
             dbProperty = dBMonProperty;
         }
@@ -550,7 +550,7 @@ namespace DemoProg.code {
             try {
                 reader.Close();
             } catch (SqlException e) {
-                DordatorLogger.ErrorLog(className, "closeResultSet", monType, statsName,"Error in closing reader - " + e.Message);
+                DordatorLogger.ErrorLog(className, "closeReader", monType, statsName,"Error in closing reader - " + e.Message);
             }
             reader = null;
         }

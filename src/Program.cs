@@ -34,7 +34,7 @@ public class Program
                         if(args.Length < 7)
                         {
                                 Console.WriteLine("Please provide all the required arguments");
-                                DordatorLogger.ErrorLog("Program", "runOnce", "", "", "Please provide all the required arguments");
+                                DordatorLogger.ErrorLog("Program", "parseArgs", "", "", "Please provide all the required arguments");
                                 return false;
                         }
 
@@ -42,7 +42,7 @@ public class Program
                         try
                         {
                                 string dbConfigJson = File.ReadAllText(jsonFilePath);
-                                DordatorLogger.Log("Program", "runOnce", "", "", "Configuration JSON:  "+dbConfigJson);
+                                DordatorLogger.Log("Program", "parseArgs", "", "", "Configuration JSON:  "+dbConfigJson);
                                 DBJsonParser jsonParser = new DBJsonParser(dbProperty, dordatorLogger, 1, this);
 
                                 // An empty file leaves dbConfig null.
